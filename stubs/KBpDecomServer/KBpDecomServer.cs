@@ -11,7 +11,7 @@ using KBpDecomBD.ServiceReference;
 
 namespace KBpDecomServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KBpDecomService : IKBpDecomWCF
     {
         /// <summary>
@@ -104,7 +104,7 @@ namespace KBpDecomServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            return Proveedor("AS_DataRequest", ProviderName, Data);
+            return Proveedor("AS_DataRequest", ProviderName, (object)Data);
         }
 
         public object AS_GetProviderNames()
