@@ -59,8 +59,12 @@ namespace KBpDecomServer
             return valor.ToString();
         }
 
-        private static object[] Respuesta(string operacion, object[] datos)
+        /// <summary>
+        /// Registers the call and answers with its name followed by the values it received.
+        /// </summary>
+        private object[] Respuesta(string operacion, object[] datos)
         {
+            Registrar(operacion, datos);
             return new object[] { operacion }.Concat(datos).ToArray();
         }
 
@@ -130,7 +134,6 @@ namespace KBpDecomServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Registrar("Generic", pDataIN);
             pDataOUT = Respuesta("Generic", pDataIN);
             return pDataIN.Length;
         }
@@ -148,7 +151,6 @@ namespace KBpDecomServer
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
-            Registrar("BuscarPathProgramaArreglo", pArrPrograma, pStParams, pStTipUsua, pStCodUsua);
             pDataOUT = Respuesta("BuscarPathProgramaArreglo", new object[] { pArrPrograma, pStParams, pStTipUsua, pStCodUsua });
         }
 
@@ -180,7 +182,6 @@ namespace KBpDecomServer
 
         private int Proceso(string operacion, object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Registrar(operacion, pDataIn);
             pDataOut = Respuesta(operacion, pDataIn);
             pStError = "";
             return pDataIn.Length;
