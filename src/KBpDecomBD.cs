@@ -61,10 +61,10 @@ namespace KBpDecomBD
             // the new channel held in com.
             Set_Appserver(g_valueA, g_valueB);
 
-            // ProgramLogin returns 0 after a communication failure or timeout, so only a return
-            // value of 1 is turned into a COMException here. Calling this before ProgramLogin has
-            // run once passes a null g_data_in to the login.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // ProgramLogin returns 0 with 0 in p_data_out after a communication failure or
+            // timeout, so that is turned into a COMException here, as is a return value of 1.
+            // Calling this before ProgramLogin has run once passes a null g_data_in to the login.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
 
@@ -73,9 +73,10 @@ namespace KBpDecomBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // The proxy is replaced and the earlier channel is neither closed nor aborted. The
-            // contract requires a session, so anything the server kept for the old session stays
-            // with that channel.
+            // The earlier channel is aborted before the proxy is replaced, so its session does not
+            // stay open.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKBpDecomWCF>(valueA, valueB).Channel;
         }
 
@@ -99,10 +100,9 @@ namespace KBpDecomBD
             }
             catch (CommunicationException e)
             {
-                // Only a CommunicationException or TimeoutException leads to rebuilding the
-                // channel and logging in again with the last values. The call is then retried
-                // once. If the retry fails, the exception leaves this method as it is, because it
-                // is not caught a second time.
+                // Only a CommunicationException leads to rebuilding the channel and logging in
+                // again with the last values. The call is then retried once. If the retry fails,
+                // the exception leaves this method as it is, because it is not caught a second time.
                 InicializaServer();
                 var returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null)
@@ -112,13 +112,9 @@ namespace KBpDecomBD
             }
             catch (TimeoutException te)
             {
-                InicializaServer();
-                var returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (returnValue == null)
-                    return DBNull.Value;
-
-               return returnValue; 
+                // The server may already have applied the delta, so a timeout is not retried. It is
+                // reported with the inactivity Message.
+                throw new COMException(te.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -358,8 +354,8 @@ namespace KBpDecomBD
             catch (CommunicationException ce)
             {
                 // On a communication failure or timeout the caller gets 0, with the exception text
-                // in p_txtError and 0 in p_data_out, and no COM error is raised. Because of this,
-                // InicializaServer cannot see a failed login.
+                // in p_txtError and 0 in p_data_out, and no COM error is raised. InicializaServer
+                // tells a failed login by the 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = ce.Message;
                 return 0;
@@ -580,12 +576,8 @@ namespace KBpDecomBD
             }
             catch (TimeoutException te)
             {
-                InicializaServer();
-                object[] p_DataIn = (object[])pDataIN;
-                object[] pDataOut;
-                int returno = com.EjecutarSQL(p_DataIn, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return returno; 
+                // The server may already have run the statement, so a timeout is not retried.
+                throw new COMException(te.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {

@@ -109,13 +109,16 @@ namespace KBpDecomBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQLReturnsTheServersAnswer()
+        public void EjecutarSQLReturnsTheServersAnswerAndSendsNoStatementTwice()
         {
+            var kbp = Ingresar();
             object dataOut;
             string error;
-            Assert.Equal(1, Ingresar().EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+            Assert.Equal(1, kbp.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "EjecutarSQL", "select 1" }, dataOut);
             Assert.Equal("", error);
+            servidor.Reiniciar();
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => kbp.EjecutarSQL(new object[] { "update t" }, out dataOut, out error)).Message);
         }
 
         [Fact]
@@ -197,12 +200,15 @@ namespace KBpDecomBD.Tests
         }
 
         [Fact]
-        public void AS_ApplyUpdatesTurnsNullIntoDBNull()
+        public void AS_ApplyUpdatesTurnsNullIntoDBNullAndSendsNoDeltaTwice()
         {
+            var kbp = Ingresar();
             int errores;
             object ownerData = null;
-            Assert.Equal(DBNull.Value, Ingresar().AS_ApplyUpdates("Pedidos", new byte[] { 1, 2 }, 0, out errores, ref ownerData));
+            Assert.Equal(DBNull.Value, kbp.AS_ApplyUpdates("Pedidos", new byte[] { 1, 2 }, 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
+            servidor.Reiniciar();
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => kbp.AS_ApplyUpdates("Pedidos", new byte[] { 3 }, 0, out errores, ref ownerData)).Message);
         }
 
         [Fact]
@@ -239,8 +245,6 @@ namespace KBpDecomBD.Tests
             var kbp = Ingresar();
             object dataOut;
             string error;
-            servidor.Reiniciar();
-            Assert.Equal(1, kbp.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             servidor.Reiniciar();
             int recsOut;
             object parametros = "p";
