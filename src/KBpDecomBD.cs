@@ -570,9 +570,9 @@ namespace KBpDecomBD
                 // retry is not guarded.
                 object[] p_DataIn = (object[])pDataIN;
                 object[] pDataOut;
-                int returno = com.EjecutarSQL(p_DataIn, out pDataOut, out pStError);
-                 pDataOUT = pDataOut;
-                 return returno;
+                int retorno = com.EjecutarSQL(p_DataIn, out pDataOut, out pStError);
+                pDataOUT = pDataOut;
+                return retorno;
             }
             catch (TimeoutException te)
             {
@@ -593,8 +593,8 @@ namespace KBpDecomBD
 
                 object[] pDataOut2;
                 int retorno = com.Procesar(p_DataIn, out pDataOut2, out pStError);
-                 pDataOut = pDataOut2;
-                 return retorno;
+                pDataOut = pDataOut2;
+                return retorno;
             }
             catch (FaultException fe)
             {
@@ -641,20 +641,20 @@ namespace KBpDecomBD
                 InicializaServer();
                 object[] p_DataIn = (object[])pDataIn;
                 object[] pDataOut2;
-                int returno = com.Progreso(p_DataIn, out pDataOut2, out pStError);
+                int retorno = com.Progreso(p_DataIn, out pDataOut2, out pStError);
                 
                 pDataOut = pDataOut2;
-                return returno; 
+                return retorno;
             }
             catch (TimeoutException te)
             {
                 InicializaServer();
                 object[] p_DataIn = (object[])pDataIn;
                 object[] pDataOut2;
-                int returno = com.Progreso(p_DataIn, out pDataOut2, out pStError);
+                int retorno = com.Progreso(p_DataIn, out pDataOut2, out pStError);
                
                 pDataOut = pDataOut2;
-                return returno; 
+                return retorno;
             }
             catch (Exception e)
             {
