@@ -140,7 +140,7 @@ namespace KBpDecomBD
             object[] aParams;
             // A bare scalar is wrapped in a one-element array, because the service contract takes
             // object[] for Params.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 aParams = (object[])Params;
             }
