@@ -188,8 +188,7 @@ namespace KBpDecomBD
         public object AS_DataRequest(string ProviderName, Object Data)
         {
             object[] objData;
-            // Any value that is not DBNull is cast directly to object[]. A null or a scalar here
-            // ends up in the general catch as a COMException.
+            // Any value that is not DBNull is cast directly to object[]. A null is sent as it is.
             if (!(Data is DBNull))
             {
                 // The cast runs outside the try block, so a failed cast is raised as an
