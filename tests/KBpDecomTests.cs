@@ -11,7 +11,9 @@ using Xunit;
 namespace KBpDecomBD.Tests
 {
     /// <summary>
-    /// Hosts the stand-in server on a free loopback port for the tests of one class.
+    /// Hosts the stand-in server on a free loopback port for one test. Each test gets its own host:
+    /// Mono's net.tcp listener can drop a new connection that arrives while an earlier session on the
+    /// same listener is being closed.
     /// </summary>
     public class Servidor : IDisposable
     {
@@ -43,15 +45,10 @@ namespace KBpDecomBD.Tests
         }
     }
 
-    public class KBpDecomTests : IClassFixture<Servidor>, IDisposable
+    public class KBpDecomTests : IDisposable
     {
-        private readonly Servidor servidor;
+        private readonly Servidor servidor = new Servidor();
         private readonly List<KBpDecom> clientes = new List<KBpDecom>();
-
-        public KBpDecomTests(Servidor servidor)
-        {
-            this.servidor = servidor;
-        }
 
         private KBpDecom Conectar()
         {
@@ -62,11 +59,13 @@ namespace KBpDecomBD.Tests
         }
 
         /// <summary>
-        /// Ends the sessions of the test, as the COM client does when it releases the object.
+        /// Ends the sessions of the test, as the COM client does when it releases the object, and
+        /// then the server.
         /// </summary>
         public void Dispose()
         {
             clientes.ForEach(kbp => kbp.Dispose());
+            servidor.Dispose();
         }
 
         private KBpDecom Ingresar()
